@@ -1,6 +1,5 @@
 using System;
 using DORTATEC;
-using DORTATEC.Constant;
 using System.Xml;
 using System.Data;
 using System.Drawing;
