@@ -1,0 +1,12 @@
+INSERT INTO InterView_LRecord VALUES ('F1', '一监区', '张三丰', 'C001', 1, 0, 1, '2026-01-05 09:00:00', '2026-01-05 09:30:00', 1800);
+INSERT INTO InterView_LRecord VALUES ('F2', '一监区', '李四', 'C002', 2, 1, 2, '2026-01-06 10:00:00', '2026-01-06 10:45:00', 2700);
+INSERT INTO InterView_LRecord VALUES ('F3', '二监区', '张小三', 'C003', NULL, 0, 1, '2026-01-07 14:00:00', '2026-01-07 14:20:00', 1200);
+INSERT INTO InterView_LRecord VALUES ('F4', '二监区', '王五', 'C001', 1, 1, 3, '2026-01-08 08:30:00', '2026-01-08 09:00:00', 1800);
+INSERT INTO InterView_LRecord VALUES ('F5', '三监区', '赵六', 'C004', NULL, 2, 2, '2026-01-09 16:00:00', '2026-01-09 16:50:00', 3000);
+INSERT INTO VisitorInfo VALUES ('V1', '张一', '父亲', '110101195001010011', '北京市');
+INSERT INTO VisitorInfo VALUES ('V2', '张二', '母亲', '110101195202020022', '北京市');
+INSERT INTO VisitorInfo VALUES ('V3', '李三', '妻子', '110101198003030033', '天津市');
+INSERT INTO LRecord VALUES ('F1', 1, 'M9');
+INSERT INTO LRecord VALUES ('F2', 2, 'M1');
+INSERT INTO MeetRecord VALUES ('M1', 1, 'V1,V2,', '张一', '某单位', '审批人', '组织人', '特批');
+INSERT INTO MeetRecord VALUES ('M9', 0, 'V3,', '李三', '', '', '', '');
