@@ -89,21 +89,14 @@ namespace DORTATEC.Integration.Tests
             int iPort = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             HTSQLServerDB gone = new HTSQLServerDB("127.0.0.1," + iPort, "sa", "pw");
-            StringWriter log = new StringWriter();
-            TextWriter old = Console.Error;
-            Console.SetError(log);
-            try
+            string strLog = SeatTests.Capture(() =>
             {
                 Assert.Null(gone.gettable("SELECT 1"));
                 Assert.Equal(0, gone.GetHuiJianRecordCount(null, null, null, 0, null, null, -1, -1));
                 Assert.Null(gone.QueryHuiJianRecordByPage(null, null, null, 0, null, null, -1, -1, 2, 0));
                 Assert.Equal(-1, gone.ExecuteSQL("DELETE FROM VisitorInfo"));
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            Assert.Contains("SqlException", log.ToString());
+            }, true);
+            Assert.Contains("SqlException", strLog);
         }
     }
 }

@@ -31,7 +31,8 @@ namespace DORTATEC.Integration.Tests
             return seat;
         }
 
-        static string Capture(Action action, bool bError = false)
+        /// <summary>What the action writes to standard output, or to standard error (the log).</summary>
+        internal static string Capture(Action action, bool bError = false)
         {
             StringWriter writer = new StringWriter();
             TextWriter old = bError ? Console.Error : Console.Out;
