@@ -1,7 +1,6 @@
 // Stand-in for the map program (GisMap) that loads the plug-in: the settings panel that a device
 // type's own panel extends. It creates the controls the derived designer positions.
 using System.Data;
-using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 

@@ -74,8 +74,9 @@ namespace SqlServer
                     }
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
+                // The client has gone, or sent what this stand-in can't read: only this connection ends.
             }
         }
 
