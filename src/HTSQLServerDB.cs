@@ -108,14 +108,15 @@ namespace DORTATEC.Integration
                 if (!string.IsNullOrEmpty(strBeginDateTime))
                 {
                     sbWhere.Append(" AND [StartTime]>=@BeginDateTime");
-                    // Midnight is appended, so a date-only string compares as the start of that
-                    // day.
-                    listParams.Add(new SqlParameter("@BeginDateTime", strBeginDateTime + " 00:00:00"));
+                    // Midnight is appended to a date-only string, so it compares as the start of
+                    // that day; a string with a time is passed as given.
+                    listParams.Add(new SqlParameter("@BeginDateTime", strBeginDateTime.Contains(":") ? strBeginDateTime : strBeginDateTime + " 00:00:00"));
                 }
                 if (!string.IsNullOrEmpty(strEndDateTime))
                 {
                     sbWhere.Append(" AND [StartTime]<=@EndDateTime");
-                    listParams.Add(new SqlParameter("@EndDateTime", strEndDateTime + " 00:00:00"));
+                    // A date-only string ends at the last moment of that day that a datetime holds.
+                    listParams.Add(new SqlParameter("@EndDateTime", strEndDateTime.Contains(":") ? strEndDateTime : strEndDateTime + " 23:59:59.997"));
                 }
                 if (!string.IsNullOrEmpty(strCRMName))
                 {
@@ -187,7 +188,8 @@ namespace DORTATEC.Integration
                 if (!string.IsNullOrEmpty(strEndDateTime))
                 {
                     sbWhere.Append(" AND [StartTime]<=@EndDateTime");
-                    listParams.Add(new SqlParameter("@EndDateTime", strEndDateTime));
+                    // A date-only string ends at the last moment of that day that a datetime holds.
+                    listParams.Add(new SqlParameter("@EndDateTime", strEndDateTime.Contains(":") ? strEndDateTime : strEndDateTime + " 23:59:59.997"));
                 }
                 if (!string.IsNullOrEmpty(strCRMName))
                 {

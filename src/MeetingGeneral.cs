@@ -182,6 +182,10 @@ namespace DORTATEC.Integration
                        currentRectangle.Y - border, currentRectangle.Width + border + 1,
                        currentRectangle.Height + border + 1);
                 graphicToDraw.DrawString(m_strFangHao, asFont, asBrush, rec, asStringFormat);
+                asStringFormat.Dispose();
+                asBrush.Dispose();
+                asFont.Dispose();
+                asFontFamily.Dispose();
             }
             catch (Exception e)
             {

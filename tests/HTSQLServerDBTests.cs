@@ -35,8 +35,9 @@ namespace DORTATEC.Integration.Tests
             Assert.Equal(2, db.GetHuiJianRecordCount(null, null, "C001", 0, null, null, -1, -1));
             Assert.Equal(1, db.GetHuiJianRecordCount(null, null, null, 2, null, null, -1, -1));
             Assert.Equal(2, db.GetHuiJianRecordCount(null, null, null, 3, null, null, -1, -1));
-            // The end date counts from its midnight, so F4 at 08:30 that day is out.
-            Assert.Equal(2, db.GetHuiJianRecordCount(null, null, null, 0, "2026-01-06", "2026-01-08", -1, -1));
+            // An end date takes in the whole day, so F4 at 08:30 that day is in; a time is taken as given.
+            Assert.Equal(3, db.GetHuiJianRecordCount(null, null, null, 0, "2026-01-06", "2026-01-08", -1, -1));
+            Assert.Equal(2, db.GetHuiJianRecordCount(null, null, null, 0, "2026-01-06 10:00:00", "2026-01-07 14:00:00", -1, -1));
             Assert.Equal(1, db.GetHuiJianRecordCount(null, null, null, 0, null, null, 2, -1));
             Assert.Equal(1, db.GetHuiJianRecordCount(null, null, null, 0, null, null, -1, 3));
             Assert.Equal(1, db.GetHuiJianRecordCount("一监区", null, "C001", 1, null, null, 0, 1));
@@ -53,6 +54,7 @@ namespace DORTATEC.Integration.Tests
             Assert.Equal(new DateTime(2026, 1, 7, 14, 0, 0), second.Tables[0].Rows[0]["StartTime"]);
             Assert.Equal(DBNull.Value, second.Tables[0].Rows[0]["AppraiseFlag"]);
             Assert.Equal("F4", Column(db.QueryHuiJianRecordByPage("二监区", "王", null, 1, "2026-01-08 08:00", null, 1, 3, 2, 0), "FlowID"));
+            Assert.Equal("F4,F3", Column(db.QueryHuiJianRecordByPage(null, null, null, 0, "2026-01-07", "2026-01-08", -1, -1, 5, 0), "FlowID"));
         }
 
         [Fact]
