@@ -69,12 +69,12 @@ namespace DORTATEC.Integration
                 // non-numeric part throws. Otherwise 0 is appended, so 101 becomes 1010.
                 if (addressCode.IndexOf(":") > 0)
                 {
-                    string strVehicle = addressCode.Split(':')[1];
-                    int lVehicle = Convert.ToInt32(strVehicle) + 1;
-                    strNewKW = string.Format("{0}:{1}",addressCode.Split(':')[0],lVehicle.ToString());
+                    string strNumber = addressCode.Split(':')[1];
+                    int iNextNumber = Convert.ToInt32(strNumber) + 1;
+                    strNewKW = string.Format("{0}:{1}",addressCode.Split(':')[0],iNextNumber.ToString());
                     // Every occurrence of the old number is replaced, so with A:1 the name Seat 10
                     // becomes Seat 20.
-                    strDeviceName = strDeviceName.Replace(strVehicle, lVehicle.ToString());
+                    strDeviceName = strDeviceName.Replace(strNumber, iNextNumber.ToString());
                 }
                 else
                 {
