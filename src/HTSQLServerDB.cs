@@ -224,8 +224,7 @@ namespace DORTATEC.Integration
                 // rows 41–60. UsedTime is the start to the minute, "~", the end as hh:mm, then
                 // RecTimeLen/60 in brackets.
                 string strSQL = string.Format("SELECT TOP {1} *,CONVERT(varchar(16), StartTime, 120) + '~' + CONVERT(varchar(5), EndTime, 108)  + '[' + CAST(RecTimeLen/60 AS varchar)  + ']' AS UsedTime FROM [InterView_LRecord] WHERE ({0}) AND ([FlowID] NOT IN (SELECT TOP {2} [FlowID] FROM [InterView_LRecord] WHERE ({0}) ORDER BY [StartTime] DESC)) ORDER BY [StartTime] DESC;", sbWhere.ToString(), iPageSize, iPageSize * iPageIndex);
-                DataSet ds = gettable(strSQL, listParams);
-                return ds;
+                return gettable(strSQL, listParams);
             }
             catch (Exception exception)
             {
@@ -258,8 +257,7 @@ namespace DORTATEC.Integration
                     listParams.Add(new SqlParameter(strParamName, arrJiaShuIDs[i].Trim()));
                 }
                 string strSQL = string.Format("select Name,Relation,Id,Address from VisitorInfo where VisitorNo in ({0});", string.Join(",", listParamNames));
-                DataSet dsTemp = gettable(strSQL, listParams);
-                return dsTemp;
+                return gettable(strSQL, listParams);
             }
             catch (Exception exception)
             {
@@ -279,9 +277,8 @@ namespace DORTATEC.Integration
                 List<SqlParameter> listParams = new List<SqlParameter>();
                 // A SqlParameter with a null Value is not sent and the query fails, so null is
                 // replaced with an empty string.
-                listParams.Add(new SqlParameter("@HuiJianID", (object)strHuiJianID ?? string.Empty));
-                DataSet dsTemp = gettable(strSQL, listParams);
-                return dsTemp;
+                listParams.Add(new SqlParameter("@HuiJianID", strHuiJianID ?? string.Empty));
+                return gettable(strSQL, listParams);
             }
             catch (Exception exception)
             {
